@@ -10,7 +10,9 @@ using KNmGrunoBD.ServiceReference;
 
 namespace KNmGrunoServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono's dispatcher hands a FaultException's reason on to the client only with
+    // IncludeExceptionDetailInFaults set; otherwise every fault reads as an internal error.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class KNmGrunoWCF : IKNmGrunoWCF
     {
         static SqliteConnection g_conexion = Crear();
