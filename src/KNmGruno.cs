@@ -37,8 +37,8 @@ namespace KNmGrunoBD
         
 
         /// <summary>
-        /// On connection loss or timeout this reconnects, logs in again and sends the delta once
-        /// more. The server may therefore receive the same delta twice.
+        /// On connection loss or timeout this reconnects and logs in again, but does not send the
+        /// delta once more: the server may already have applied it. The caller gets a COMException.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -60,27 +60,15 @@ namespace KNmGrunoBD
                 // retry.
                 throw new COMException(error.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException error)
             {
-                // The retry runs outside the try, so a second failure is not turned into a
-                // COMException here.
                 InicializaServer();
-                var oj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (oj == null)
-                {
-                    return DBNull.Value;
-                }
-                return oj;
+                throw new COMException(error.GetType().FullName + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException error)
             {
                 InicializaServer();
-                var oj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (oj == null)
-                {
-                    return DBNull.Value;
-                }
-                return oj;
+                throw new COMException(error.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -311,7 +299,9 @@ namespace KNmGrunoBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Replaces the channel reference without closing the previous one.
+            // Aborts the previous channel, which may be faulted, before replacing it.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmGrunoWCF>(valueA, valueB).Channel;
         }
 
@@ -344,18 +334,17 @@ namespace KNmGrunoBD
 
             catch (CommunicationException ex)
             {
-                // Transport errors do not throw here. They return 0 with the message in p_txtError
-                // and p_data_out set to 0. Because of this, InicializaServer's check for 1 does
-                // not treat them as a failed login.
+                // Transport errors do not throw here. They return 1 with the message in p_txtError
+                // and p_data_out set to 0, so InicializaServer treats them as a failed login.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -529,8 +518,8 @@ namespace KNmGrunoBD
         }
 
         /// <summary>
-        /// On connection loss or timeout this logs in again and runs the same SQL a second time. A
-        /// statement that changes data could then take effect twice.
+        /// On connection loss or timeout this logs in again but does not run the same SQL a second
+        /// time, as a statement that changes data could then take effect twice.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -546,25 +535,15 @@ namespace KNmGrunoBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationException ex)
             {
                 InicializaServer();
-                // The cast is repeated because the variables in the try block are not in scope
-                // inside this catch.
-                object[] paux = (object[])pDataIN;
-                object[] pDataOut;
-                int result = com.EjecutarSQL(paux, out pDataOut, out pStError);
-                pDataOUT = pDataOut;
-                return result;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
                 InicializaServer();
-                object[] paux = (object[])pDataIN;
-                object[] pDataOut;
-                int result = com.EjecutarSQL(paux, out pDataOut, out pStError);
-                pDataOUT = pDataOut;
-                return result;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

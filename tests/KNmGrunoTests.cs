@@ -69,6 +69,8 @@ namespace KNmGrunoBD.Tests
             Assert.Equal("Usuario y contraseña son obligatorios", error);
             Assert.Equal(0, Login("secreto", out salida, out error));
             Assert.Equal(new object[] { "ana" }, salida);
+            Reiniciar();
+            Assert.Equal(1, Login("secreto", out salida, out error));
         }
 
         [Fact]
@@ -93,6 +95,9 @@ namespace KNmGrunoBD.Tests
             object datos = null;
             Assert.Equal(DBNull.Value, g_gruno.AS_ApplyUpdates("UPD", "1|uno\n2|dos", 0, out errores, ref datos));
             Assert.Equal(0, errores);
+            Assert.Equal(new object[] { "1|uno", "2|dos" }, SQL("SELECT * FROM UPD"));
+            Reiniciar();
+            Assert.Throws<COMException>(() => g_gruno.AS_ApplyUpdates("UPD", "3|tres", 0, out errores, ref datos));
             Assert.Equal(new object[] { "1|uno", "2|dos" }, SQL("SELECT * FROM UPD"));
         }
 
@@ -177,6 +182,9 @@ namespace KNmGrunoBD.Tests
             object parametros = "", datos = null;
             Assert.Equal("1", g_gruno.AS_GetRecords("RCN", -1, out registros, 0, "", ref parametros, ref datos));
             Reiniciar();
+            object salida;
+            string error;
+            Assert.Throws<COMException>(() => g_gruno.EjecutarSQL(new object[] { "INSERT INTO RCN VALUES (2)" }, out salida, out error));
             Assert.Equal(new object[] { "1" }, SQL("SELECT * FROM RCN"));
         }
 
