@@ -56,8 +56,8 @@ namespace KNmGrunoBD
             catch (FaultException error)
             {
                 // FaultException derives from CommunicationException, so this clause must come
-                // before the one below. Otherwise server faults would trigger a reconnect and a
-                // retry.
+                // before the one below. Otherwise server faults would trigger a reconnect and be
+                // reported as a lost connection.
                 throw new COMException(error.Message);
             }
             catch (CommunicationException error)
