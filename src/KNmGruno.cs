@@ -44,14 +44,14 @@ namespace KNmGrunoBD
         {
             try
             {
-                var oj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (oj == null)
+                var result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (result == null)
                 {
                     // A null result becomes DBNull, so the COM caller gets a value it can test for
                     // null instead of an empty variant.
                     return DBNull.Value;
                 }
-                return oj;
+                return result;
             }
             catch (FaultException error)
             {
@@ -89,24 +89,24 @@ namespace KNmGrunoBD
             // never carries DBNull to the service.
             if (Params is DBNull)
                 Params = "";
-            object[] strPar;
+            object[] arrParams;
             // The DBNull test can never be true here, because DBNull was already replaced above.
             if (Params is object[] && !(Params is DBNull))
             {
-                strPar = (object[])Params;
+                arrParams = (object[])Params;
             }
             else
             {
-                strPar = new object[1];
-                strPar[0] = Params;
+                arrParams = new object[1];
+                arrParams[0] = Params;
             }
             try
             {
-                var oj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref strPar, ref OwnerData);
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 // Params is always set back to an empty string on return. Any values the service
-                // returned in strPar are not passed back to the caller.
+                // returned in arrParams are not passed back to the caller.
                 Params = "";
-                return oj;
+                return result;
             }
             catch (FaultException error)
             {
@@ -115,16 +115,16 @@ namespace KNmGrunoBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                var oj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref strPar, ref OwnerData);
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
-                return oj;
+                return result;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                var oj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref strPar, ref OwnerData);
+                var result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
-                return oj;
+                return result;
             }
             catch (Exception ex)
             {
@@ -137,19 +137,19 @@ namespace KNmGrunoBD
         /// </summary>
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] strPar;
+            object[] arrData;
             if (!(Data is DBNull))
             {
-                strPar = (object[])Data;
+                arrData = (object[])Data;
             }
             else
             {
-                strPar = new object[1];
-                strPar[0] = "";
+                arrData = new object[1];
+                arrData[0] = "";
             }
             try
             {
-                return com.AS_DataRequest(ProviderName, strPar);
+                return com.AS_DataRequest(ProviderName, arrData);
             }
             catch (FaultException error)
             {
@@ -158,7 +158,7 @@ namespace KNmGrunoBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, strPar);
+                return com.AS_DataRequest(ProviderName, arrData);
             }
             catch (TimeoutException error)
             {
@@ -446,9 +446,9 @@ namespace KNmGrunoBD
             try
             {
                 object[] paux = (object[])pArrPrograma;
-                object[] pDataOut;
-                com.BuscarPathProgramaArreglo(paux, pStParams, pStTipUsua, pStCodUsua, out pDataOut);
-                pDataOUT = pDataOut;
+                object[] dtOut;
+                com.BuscarPathProgramaArreglo(paux, pStParams, pStTipUsua, pStCodUsua, out dtOut);
+                pDataOUT = dtOut;
             }
             catch (FaultException ex)
             {
@@ -472,8 +472,7 @@ namespace KNmGrunoBD
             try
             {
                 object[] paux = (object[])pDataIN;
-                int result = com.GenerarRMT(paux);
-                return result;
+                return com.GenerarRMT(paux);
             }
             catch (FaultException ex)
             {
@@ -526,9 +525,9 @@ namespace KNmGrunoBD
             try
             {
                 object[] paux = (object[])pDataIN;
-                object[] pDataOut;
-                int result = com.EjecutarSQL(paux, out pDataOut, out pStError);
-                pDataOUT = pDataOut;
+                object[] dtOut;
+                int result = com.EjecutarSQL(paux, out dtOut, out pStError);
+                pDataOUT = dtOut;
                 return result;
             }
             catch (FaultException ex)
