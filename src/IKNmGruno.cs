@@ -15,6 +15,7 @@ namespace KNmGrunoBD
         /// <summary>
         /// Must be called before any other member, because it creates the channel that every call
         /// uses.
+        /// valueA is the server's host name or address and valueB its port.
         /// </summary>
         void Set_Appserver(string valueA, string valueB);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);

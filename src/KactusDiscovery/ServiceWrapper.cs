@@ -3,17 +3,17 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens the channel that KNmGruno forwards its calls over. valueA is the server's host name
-    /// or address and valueB its port. The contract requires a session, which net.tcp gives.
+    /// Opens the channel that KNmGruno forwards its calls over, to pStHost (host name or address)
+    /// and pStPuerto (port). The contract requires a session, which net.tcp gives.
     /// </summary>
     public class ServiceWrapper<T>
     {
         ChannelFactory<T> g_factory;
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string pStHost, string pStPuerto)
         {
             g_factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + pStHost + ":" + pStPuerto + "/" + typeof(T).Name));
         }
 
         public T Channel
